@@ -54,8 +54,8 @@ public class BuildingInfoDisplayer : MonoBehaviour
 	void OnSelect()
 	{
 		selected = true;
-		// The explored flag picks the panel on both select and deselect, so if it changes while
-		// selected, the other panel is the one deactivated.
+		// The explored flag picks the panel on both select and deselect; a building explored while
+		// selected is switched over by OnExplored.
 		if (buildingState.explored)
 		{
 			exploredSelection.SetActive(true);
@@ -86,7 +86,7 @@ public class BuildingInfoDisplayer : MonoBehaviour
 	/// Swaps panels in place, so a building explored while selected goes straight to the explored
 	/// view.
 	/// </summary>
-	void OnExplored()
+	public void OnExplored()
 	{
 		unexploredSelection.SetActive(false);
 		exploredSelection.SetActive(true);

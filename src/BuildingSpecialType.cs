@@ -108,6 +108,11 @@ public class BuildingSpecialType : MonoBehaviour
 			currentIcon = null;
 		}
 
+		if (buildingState.selected)
+		{
+			buildingInfoDisplayer.OnExplored();
+		}
+
 		// The gaining flag inside the coroutine stops this from running twice alongside
 		// StartGaining.
 		StartCoroutine("CalculateResourcesGain");

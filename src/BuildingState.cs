@@ -1,5 +1,3 @@
-using InControl;
-using Holoville.HOTween;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

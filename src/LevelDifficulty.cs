@@ -1,0 +1,7 @@
+public enum LevelDifficulty
+{
+    CASUAL,
+    NORMAL,
+    HARDCORE,
+    INFINITE
+}
