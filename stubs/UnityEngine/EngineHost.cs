@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly List<Routine> routines = new List<Routine>();
-        private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static int frameCount;
 
         // Runs one frame of the given length: pending Starts, Updates, coroutines, then destruction.
@@ -76,15 +76,14 @@ namespace UnityEngine
         internal static MethodInfo FindMethod(Type type, string name)
         {
             MethodInfo method;
-            var key = type.FullName + "." + name;
-            if (!methods.TryGetValue(key, out method))
+            if (!methods.TryGetValue((type, name), out method))
             {
                 for (var t = type; method == null && t != typeof(Component); t = t.BaseType)
                 {
                     method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
                 }
-                methods[key] = method;
+                methods[(type, name)] = method;
             }
             return method;
         }
