@@ -285,6 +285,7 @@ public class LevelScene
         spawnPoint.position = new Vector3(150, 0, 0);
         generator.descriptors = new[] { new EnemyWavesGenerator.WaveSpawnerDescription { spawner = spawnPoint } };
         GenerateWaves(generator);
+        skipWaveButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(generator, "LaunchWaveImmediatly"));
     }
 
     // Runs the generator's "Generate waves" context menu, as the editor would.

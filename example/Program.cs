@@ -24,7 +24,7 @@ public static class Program
         Console.WriteLine("Civilian trained, materials left: " + scene.resources.materials);
         scene.warehouse.GetComponent<BuildingState>().OnUnitEnter(civilian.gameObject);
         EngineHost.RunFrame(FRAME);
-        scene.generator.LaunchWaveImmediatly();
+        UICamera.Click(scene.skipWaveButton);
 
         var stats = AppState.Instance.levelStatistics;
         var frames = 0;

@@ -109,7 +109,8 @@ public class TrainingAndWavesTests : SceneFixture
         RunUntil(() => s.generator.waitingWaveTimeout);
         Assert.Equal("Day 2 of 3", s.waveCounter.text);
         var score = stats.earnedScore;
-        s.generator.LaunchWaveImmediatly();
+        Assert.True(s.skipWaveButton.activeSelf);
+        UICamera.Click(s.skipWaveButton);
         Assert.Equal(score + 40, stats.earnedScore);
         Run(0.1f);
         Assert.Equal("2", s.waveAnnonce.text);

@@ -1,4 +1,5 @@
 // Stand-in for NGUI's widgets: a small working replacement with the members the scripts use.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -21,6 +22,30 @@ public class UI2DSprite : UIWidget
 public class UIButton : MonoBehaviour
 {
     public bool isEnabled = true;
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    private void OnClick()
+    {
+        onClick.ForEach(x => x.Execute());
+    }
+}
+
+// A method on a target, as the inspector's click lists hold it.
+public class EventDelegate
+{
+    private readonly MonoBehaviour target;
+    private readonly string methodName;
+
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        this.target = target;
+        this.methodName = methodName;
+    }
+
+    internal void Execute()
+    {
+        EngineHost.Call(target, methodName);
+    }
 }
 
 public class UIProgressBar : MonoBehaviour
