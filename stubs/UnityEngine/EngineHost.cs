@@ -88,18 +88,16 @@ namespace UnityEngine
             return method;
         }
 
-        internal static void Call(Component component, string name)
+        // Calls the component's method of that name, with the value where it takes one; null where it has none.
+        internal static object Call(Component component, string name, object value = null)
         {
             var method = FindMethod(component.GetType(), name);
-            if (method != null)
-            {
-                method.Invoke(component, null);
-            }
+            return method == null ? null : method.Invoke(component, method.GetParameters().Length == 1 ? new[] { value } : null);
         }
 
         private static IEnumerable<Component> LiveComponents()
         {
-            return objects.ToList().Where(x => x.ActiveInHierarchy).SelectMany(x => x.components.ToList()).Where(x => x.awoken);
+            return objects.Where(x => x.ActiveInHierarchy).SelectMany(x => x.components).Where(x => x.awoken);
         }
 
         private static bool IsLive(Component component)

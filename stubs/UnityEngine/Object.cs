@@ -91,11 +91,7 @@ namespace UnityEngine
 
         public void StartCoroutine(string methodName, object value = null)
         {
-            var method = EngineHost.FindMethod(GetType(), methodName);
-            var routine = method.GetParameters().Length == 1
-                ? method.Invoke(this, new[] { value })
-                : method.Invoke(this, null);
-            StartCoroutine((IEnumerator)routine);
+            StartCoroutine((IEnumerator)EngineHost.Call(this, methodName, value));
         }
     }
 
@@ -176,11 +172,7 @@ namespace UnityEngine
         {
             foreach (var component in components.ToList())
             {
-                var method = EngineHost.FindMethod(component.GetType(), methodName);
-                if (method != null)
-                {
-                    method.Invoke(component, method.GetParameters().Length == 1 ? new[] { value } : null);
-                }
+                EngineHost.Call(component, methodName, value);
             }
         }
 
