@@ -4,8 +4,6 @@ using Xunit;
 
 public class BuildingTests : SceneFixture
 {
-    private static BuildingState S(GameObject building) => building.GetComponent<BuildingState>();
-
     private static string Info(LevelScene s, string label) => LevelScene.Text(s.unexploredPanel, "ResourcesInfo/" + label);
 
     private static GameObject Follower(LevelScene s, GameObject target, string name) =>
@@ -13,10 +11,7 @@ public class BuildingTests : SceneFixture
 
     private static string Hud(LevelScene s, GameObject building)
     {
-        for (var i = 0; i < 1300 && Follower(s, building, "HudText") == null; i++)
-        {
-            Run(0.1f);
-        }
+        RunUntil(() => Follower(s, building, "HudText") != null, 1300);
         return Follower(s, building, "HudText").GetComponent<UILabel>().text;
     }
 

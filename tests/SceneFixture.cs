@@ -39,6 +39,17 @@ public abstract class SceneFixture
         }
     }
 
+    // Runs frames until done, or until the frame cap is spent.
+    protected static void RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (var i = 0; i < frames && !done(); i++)
+        {
+            Run(0.1f);
+        }
+    }
+
+    protected static BuildingState S(GameObject building) => building.GetComponent<BuildingState>();
+
     protected static GameObject[] Children(GameObject parent)
     {
         return parent.transform.Cast<Transform>().Select(x => x.gameObject).ToArray();

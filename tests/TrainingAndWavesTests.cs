@@ -1,23 +1,12 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class TrainingAndWavesTests : SceneFixture
 {
-    private static BuildingState S(GameObject building) => building.GetComponent<BuildingState>();
-
     private static string[] Labels(GameObject list) => Children(list).Select(x => LevelScene.Text(x, "Label")).ToArray();
 
     private static Transform Last(LevelScene s) => s.units.transform.Cast<Transform>().Last();
-
-    private static void RunUntil(Func<bool> done)
-    {
-        for (var i = 0; i < 3000 && !done(); i++)
-        {
-            Run(0.1f);
-        }
-    }
 
     [Fact]
     public void ClickingAProductionItemTrainsTheUnitNearTheBuilding()
