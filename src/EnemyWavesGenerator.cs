@@ -92,8 +92,8 @@ public class EnemyWavesGenerator : MonoBehaviour
         // spawners, and with a single spawner it still takes one.
         var spawners = spawnersAtMap.OrderBy(x => Random.value).Take(Random.Range(1, spawnersAtMap.Count)).ToList();
 
-        // Keeps handing out units until every bought type has a count of zero or less; counts can
-        // go negative because the rounded-up share is not capped at what remains.
+        // Keeps handing out units until every bought type has a count of zero; a type that has run
+        // out gets no more.
         while (unitsAvailable.Where(unitHolder => unitHolder.Value.monsterCount > 0).Any())
         {
             float power = 1f;
@@ -101,7 +101,7 @@ public class EnemyWavesGenerator : MonoBehaviour
             spawners.ForEach(spawner =>
             {
 
-                unitsAvailable.OrderBy(unitHolder => unitHolder.Key.GetComponent<UnitStats>().speed).ForEach(unitHolder =>
+                unitsAvailable.Where(unitHolder => unitHolder.Value.monsterCount > 0).OrderBy(unitHolder => unitHolder.Key.GetComponent<UnitStats>().speed).ForEach(unitHolder =>
                 {
                     // Random.Range(int,int) excludes its max, so with monsterCount 1 the result is
                     // 1 and count 5 gives 1..4; power halves per spawner, so later spawners get
@@ -345,7 +345,7 @@ public class EnemyWavesGenerator : MonoBehaviour
             else
             {
                 var availableUnits =
-                    units.Where(x => x.appearsInBuilding && !(x.dayStarts < currentWave))
+                    units.Where(x => x.appearsInBuilding && x.dayStarts <= currentWave)
                         .Select(x => x.unit.transform)
                         .ToList();
 

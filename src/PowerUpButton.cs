@@ -23,7 +23,7 @@ public class PowerUpButton : MonoBehaviour {
             AppState.Instance.appliedBoosters.Remove(id);
             selected = !selected;
         }
-        else if (AppState.Instance.settings.points >= value)
+        else if (AppState.Instance.settings.points - AppState.Instance.reservedPoints >= value)
         {
             AppState.Instance.reservedPoints += value;
             AppState.Instance.appliedBoosters.Add(id);

@@ -32,8 +32,7 @@ public class RankElementResourceBlocker : MonoBehaviour
         if (stats.rank < Consts.MAX_RANK)
         {
             var price = CalculateMinerals();
-            // Strict comparison: having exactly the price still leaves the button disabled.
-            var resourceAvailable = resourcesManager.materials > price;
+            var resourceAvailable = resourcesManager.materials >= price;
             button.isEnabled = resourceAvailable;
             // The price is already a whole number, so rounding up leaves it unchanged.
             value.text = string.Empty + Mathf.CeilToInt(price);

@@ -20,4 +20,17 @@ public class ExploringTests : SceneFixture
         Assert.False(scene.unexploredPanel.activeSelf);
         Assert.False(scene.exploredPanel.activeSelf);
     }
+
+    [Fact]
+    public void BuildingExploredWhileAnotherIsSelectedLeavesThatBuildingsPanel()
+    {
+        var scene = StartLevel();
+        scene.selector.SelectGameObject(scene.living);
+        scene.Garrison(scene.warehouse, "Civilian");
+        Run(30);
+
+        Assert.True(scene.warehouse.GetComponent<BuildingState>().explored);
+        Assert.True(scene.unexploredPanel.activeSelf);
+        Assert.False(scene.exploredPanel.activeSelf);
+    }
 }

@@ -67,6 +67,16 @@ public class HiveAndWaveRulesTests : SceneFixture
     }
 
     [Fact]
+    public void RoamersReleasedOnALaterDayStillTakeTheUnitsUnlockedByThen()
+    {
+        var s = StartLevel();
+        s.generator.currentWave = 2;
+        s.Garrison(s.factory, "Civilian");
+        Run(0.3f);
+        Assert.Equal(2, Children(s.enemies.gameObject).Length);
+    }
+
+    [Fact]
     public void HiveKeepsTheBaseDropsEmptiedPointsAndOrdersNoUnitOutsideThePoolOrInactive()
     {
         var s = StartLevel();

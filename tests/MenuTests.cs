@@ -115,8 +115,12 @@ public class MenuTests : SceneFixture
         var shop = Widget<Shop>();
         button.shopButton = shop.gameObject;
         button.gameObject.SetActive(true);
+        var other = ((GameObject)Object.Instantiate(button.gameObject)).GetComponent<PowerUpButton>();
+        other.value = 1;
         Run(0.1f);
         UICamera.Click(button.gameObject);
+        UICamera.Click(other.gameObject);
+        Assert.False(other.selected);
         Assert.True(button.selected && button.selectedBackground.activeSelf);
         Assert.Equal(3, app.reservedPoints);
         Assert.Equal(new[] { Consts.POWER_UP_RANK }, app.appliedBoosters);

@@ -99,11 +99,11 @@ public class UnitWidgetTests : SceneFixture
     }
 
     [Fact]
-    public void RankButtonNeedsMoreThanThePriceAndStopsAtTheMaximumRank()
+    public void RankButtonNeedsThePriceAndStopsAtTheMaximumRank()
     {
         var ranker = Ranker();
         ranker.stats.rank = 2;
-        resources.materials = 90;
+        resources.materials = 89;
         Run(0.1f);
         UICamera.Click(ranker.gameObject);
         Assert.Equal("90", price.text);
