@@ -259,7 +259,6 @@ public class LevelScene
         stats.affectedByBoosts = true;
         stats.weapon = new GunStats { name = name + " gun", time = 1.5f, distance = 10, powerArmorNone = power, powerArmorMedium = power / 2, powerArmorHeavy = power / 4 };
         unit.AddComponent<NavMeshAgent>();
-        unit.AddComponent<UnitMover>();
         unit.AddComponent<Collider>();
         unit.AddComponent<Rigidbody>();
         return unit;

@@ -155,8 +155,6 @@ public class BuildingState : MonoBehaviour
             enemyGenerator.SpawnRoamers(transform.position, enemyCount);
             enemyCount = 0;
         }
-        UnitMover mover = unit.GetComponent<UnitMover>();
-        NavMeshAgent agent = unit.GetComponent<NavMeshAgent>();
         unitsInsideBuilding.Add(unit);
         updateBuildingSpecialUnits();
         updateHive();

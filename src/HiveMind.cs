@@ -63,7 +63,6 @@ public class HiveMind : MonoBehaviour
         }
         public float CalculateWeightForUnit(GameObject decider, float maxDistance, float  distance)
         {
-            var hive = decider.GetComponent<HiveUnit>();
             // Normalised closeness: the farthest point gets 0 and a point at half the farthest
             // distance gets 0.5. A maxDistance of 0 (every point at the unit's position) makes
             // this NaN.
@@ -168,7 +167,6 @@ public class HiveMind : MonoBehaviour
                     return item1.Value.CompareTo(item2.Value);
                 }
             );
-            var weights = new List<KeyValuePair<GameObject, float>>();
             var maxWeight = 0f;
             // Falls back to the nearest point when no weight is above 0.
             var chosenPlace = distances[0].Key;

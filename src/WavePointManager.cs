@@ -49,7 +49,6 @@ public class WavePointManager : MonoBehaviour {
                 var randomCircle = UnityEngine.Random.insideUnitCircle * radius;
                 var spawnPosition = transform.position + new Vector3(randomCircle.x, 0, randomCircle.y);
                 // If sampling fails, the raw random point is used unchanged.
-                var finalPosition = spawnPosition;
                 NavMeshHit hit;
                 // Snapping to road or ground navmesh keeps units from spawning off the walkable
                 // area.
@@ -94,8 +93,7 @@ public class WavePointManager : MonoBehaviour {
         stats.rank = rank;
         // Small speed and avoidance variance stop spawned units from moving in lockstep.
         stats.speed *= UnityEngine.Random.Range(0.9f, 1.1f);
-        var unitOnWaveTarget = unit.GetComponent<HiveUnit>();
-        unitOnWaveTarget.RegisterInWaveTargets();
+        hiveUnit.RegisterInWaveTargets();
         var nav = unit.GetComponent<NavMeshAgent>();
         nav.avoidancePriority = UnityEngine.Random.Range(51, 100);
     }
