@@ -345,7 +345,7 @@ public class BuildingSpecialType : MonoBehaviour
 			{
 				case Type.ALLY_MAIN:
 					popupUiHolder.productionInfantryUi.SetActive(true);
-					var infantryList = popupUiHolder.productionInfantryUi.gameObject.GetComponent<ProductionListInfoPopulator>();
+					var infantryList = popupUiHolder.productionInfantryUi.GetComponent<ProductionListInfoPopulator>();
 					infantryList.target = gameObject;
 					infantryList.action = "CreateUnit";
 					// The main base can only train the unit named "Civilian".
@@ -354,7 +354,7 @@ public class BuildingSpecialType : MonoBehaviour
 					break;
 				case Type.ALLY_BARRACKS:
 					popupUiHolder.productionInfantryUi.SetActive(true);
-					var infantryList2 = popupUiHolder.productionInfantryUi.gameObject.GetComponent<ProductionListInfoPopulator>();
+					var infantryList2 = popupUiHolder.productionInfantryUi.GetComponent<ProductionListInfoPopulator>();
 					infantryList2.target = gameObject;
 					infantryList2.action = "CreateUnit";
 					// First throws if a saved unit name has no matching prefab.
@@ -363,7 +363,7 @@ public class BuildingSpecialType : MonoBehaviour
 					break;
 				case Type.ALLY_DEPO:
 					popupUiHolder.productionVehicleUi.SetActive(true);
-					var vehicleList2 = popupUiHolder.productionVehicleUi.gameObject.GetComponent<ProductionListInfoPopulator>();
+					var vehicleList2 = popupUiHolder.productionVehicleUi.GetComponent<ProductionListInfoPopulator>();
 					vehicleList2.target = gameObject;
 					vehicleList2.action = "CreateVehicle";
 					vehicleList2.units = AppState.Instance.settings.selectedVehicleUnitsNames.Select(x => popupUiHolder.allUnitsHolder.vehicle.Where(x2 => x2.name == x).First().transform).ToList();

@@ -214,7 +214,7 @@ public class EnemyWavesGenerator : MonoBehaviour
     private float GetPointsMultForWave(int waveIndex)
     {
         // Unit cost multiplier grows linearly with the wave index; wave 0 always costs 1x.
-        return 1f + Consts.CREEP_SPAWN_RANK_POINTS_MULT * ((float) waveIndex) *
+        return 1f + Consts.CREEP_SPAWN_RANK_POINTS_MULT * waveIndex *
             (1f / Consts.SPAWNER_RANK_PER_WAVE_MASTER);
     }
 

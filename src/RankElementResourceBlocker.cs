@@ -34,8 +34,7 @@ public class RankElementResourceBlocker : MonoBehaviour
             var price = CalculateMinerals();
             var resourceAvailable = resourcesManager.materials >= price;
             button.isEnabled = resourceAvailable;
-            // The price is already a whole number, so rounding up leaves it unchanged.
-            value.text = string.Empty + Mathf.CeilToInt(price);
+            value.text = string.Empty + price;
             SetSprite();
         }
         else

@@ -20,21 +20,21 @@ public class SpecialStateStats
     /// </summary>
     public float GetSpeedModifier(int rank)
     {
-        return Mathf.Max(speedModifier * Mathf.Pow(Consts.STAT_RANK_MULT, (float) rank), -0.9f);
+        return Mathf.Max(speedModifier * Mathf.Pow(Consts.STAT_RANK_MULT, rank), -0.9f);
     }
 
     public float GetArmorModifier(int rank)
     {
-        return Mathf.Max(armorModifier * Mathf.Pow(Consts.STAT_RANK_MULT, (float) rank), -0.9f);
+        return Mathf.Max(armorModifier * Mathf.Pow(Consts.STAT_RANK_MULT, rank), -0.9f);
     }
 
     public float GetPowerModifier(int rank)
     {
-        return Mathf.Max(weaponPowerModifier * Mathf.Pow(Consts.STAT_RANK_MULT, (float) rank), -0.9f);
+        return Mathf.Max(weaponPowerModifier * Mathf.Pow(Consts.STAT_RANK_MULT, rank), -0.9f);
     }
 
     public float GetDistanceModifier(int rank)
     {
-        return Mathf.Max(weaponDistanceModifier * Mathf.Pow(Consts.STAT_RANK_MULT, (float) rank), -0.9f);
+        return Mathf.Max(weaponDistanceModifier * Mathf.Pow(Consts.STAT_RANK_MULT, rank), -0.9f);
     }
 }
