@@ -174,17 +174,17 @@ public class BuildingSpecialType : MonoBehaviour
 			gaining = true;
 			// Buildings with no rate never open or close a day, so canProduceToday stays false and
 			// they only wait.
-			var hasFabric = peopleGainPm + materialsGainPm > 0;
+			var hasProduction = peopleGainPm + materialsGainPm > 0;
 			while(buildingCanGain())
 			{
 				// A new enemy wave starts a new production day and resets the cap.
-				if (currentWave != wavesGenerator.currentWave && hasFabric)
+				if (currentWave != wavesGenerator.currentWave && hasProduction)
 				{
 					currentWave = wavesGenerator.currentWave;
 					producedToday = 0;
 					canProduceToday = true;
 				}
-				else if (producedToday >= GetMaxGainPerDay() && canProduceToday && hasFabric)
+				else if (producedToday >= GetMaxGainPerDay() && canProduceToday && hasProduction)
 				{
 					hudTextProvider.Add(ConstText.DAY_LIMIT_BUILDING_DEPLETED, Color.red, 1);
 					canProduceToday = false;
@@ -354,20 +354,20 @@ public class BuildingSpecialType : MonoBehaviour
 					break;
 				case Type.ALLY_BARRACKS:
 					popupUiHolder.productionInfantryUi.SetActive(true);
-					var infantryList2 = popupUiHolder.productionInfantryUi.GetComponent<ProductionListInfoPopulator>();
-					infantryList2.target = gameObject;
-					infantryList2.action = "CreateUnit";
+					var selectedInfantryList = popupUiHolder.productionInfantryUi.GetComponent<ProductionListInfoPopulator>();
+					selectedInfantryList.target = gameObject;
+					selectedInfantryList.action = "CreateUnit";
 					// First throws if a saved unit name has no matching prefab.
-					infantryList2.units = AppState.Instance.settings.selectedUnitsNames.Select(x => popupUiHolder.allUnitsHolder.infantry.Where(x2 => x2.name == x).First().transform).ToList();
-					infantryList2.Populate();
+					selectedInfantryList.units = AppState.Instance.settings.selectedUnitsNames.Select(x => popupUiHolder.allUnitsHolder.infantry.Where(x2 => x2.name == x).First().transform).ToList();
+					selectedInfantryList.Populate();
 					break;
 				case Type.ALLY_DEPO:
 					popupUiHolder.productionVehicleUi.SetActive(true);
-					var vehicleList2 = popupUiHolder.productionVehicleUi.GetComponent<ProductionListInfoPopulator>();
-					vehicleList2.target = gameObject;
-					vehicleList2.action = "CreateVehicle";
-					vehicleList2.units = AppState.Instance.settings.selectedVehicleUnitsNames.Select(x => popupUiHolder.allUnitsHolder.vehicle.Where(x2 => x2.name == x).First().transform).ToList();
-					vehicleList2.Populate();
+					var vehicleList = popupUiHolder.productionVehicleUi.GetComponent<ProductionListInfoPopulator>();
+					vehicleList.target = gameObject;
+					vehicleList.action = "CreateVehicle";
+					vehicleList.units = AppState.Instance.settings.selectedVehicleUnitsNames.Select(x => popupUiHolder.allUnitsHolder.vehicle.Where(x2 => x2.name == x).First().transform).ToList();
+					vehicleList.Populate();
 					break;
 			}
 		}

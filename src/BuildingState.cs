@@ -114,9 +114,9 @@ public class BuildingState : MonoBehaviour
             captureProgressBar.GetComponent<UIFollowTarget>().target = transform;
             GameObject progressLabel = captureProgressBar.transform.FindChild(PopupUiHolder.CHILD_LABEL_NAME).gameObject;
             GameObject slider = captureProgressBar.transform.FindChild(PopupUiHolder.CHILD_PROGRESS_NAME).gameObject;
-            var tmpLabel = progressLabel.GetComponent<UILabel>();
-            tmpLabel.text = ConstText.BUILDING_STATUS_CAPTURING;
-            tmpLabel.depth = -9;
+            var label = progressLabel.GetComponent<UILabel>();
+            label.text = ConstText.BUILDING_STATUS_CAPTURING;
+            label.depth = -9;
             StartCoroutine("updateCaptureProgress", slider.GetComponent<UIProgressBar>()); 
         }
 	}
@@ -130,9 +130,9 @@ public class BuildingState : MonoBehaviour
             progressBar.GetComponent<UIFollowTarget>().target = transform;
             GameObject progressLabel = progressBar.transform.FindChild(PopupUiHolder.CHILD_LABEL_NAME).gameObject;
             GameObject slider = progressBar.transform.FindChild(PopupUiHolder.CHILD_PROGRESS_NAME).gameObject;
-            var tmpLabel = progressLabel.GetComponent<UILabel>();
-            tmpLabel.depth = -9;
-            StartCoroutine(updateExploreProgress(slider.GetComponent<UIProgressBar>(), tmpLabel));
+            var label = progressLabel.GetComponent<UILabel>();
+            label.depth = -9;
+            StartCoroutine(updateExploreProgress(slider.GetComponent<UIProgressBar>(), label));
         }
 	}
 

@@ -358,11 +358,11 @@ public class EnemyWavesGenerator : MonoBehaviour
                 var enemyClone = PoolManager.Pools[Consts.POOL_ENEMIES].Spawn(enemySelected, parameters.Key + trueZeroCoordinateY(Random.insideUnitSphere * Consts.DEFAULT_CIRCLE_RADIUS), Quaternion.identity);
                 var hiveUnit = enemyClone.GetComponent<HiveUnit>();
                 var stats = enemyClone.GetComponent<UnitStats>();
-                var navMesh = enemyClone.GetComponent<NavMeshAgent>();
+                var agent = enemyClone.GetComponent<NavMeshAgent>();
 
                 // Random priority between 51 and 99 keeps roamers from blocking each other in the
                 // same way.
-                navMesh.avoidancePriority = Random.Range(51, 100);
+                agent.avoidancePriority = Random.Range(51, 100);
 
                 hiveUnit.behaviour = HiveUnit.HiveBehaviour.ROAMING_TERRITORY;
                 hiveUnit.destination = parameters.Key;

@@ -132,7 +132,7 @@ public class HiveMind : MonoBehaviour
         {
             return;
         }
-        var hiveAbstract = slave.GetComponent<HiveUnit>();
+        var hiveUnit = slave.GetComponent<HiveUnit>();
         var chance = UnityEngine.Random.Range(0f, 1f);
         // Units already within 1.2 times the spawn radius of the base roam around it instead of
         // choosing a target.
@@ -140,14 +140,14 @@ public class HiveMind : MonoBehaviour
             playerBase.transform.position, slave.transform.position
             ) < Consts.DEFAULT_SPAWN_RADIUS*1.2f)
         {
-            hiveAbstract.destination = playerBase.transform.position;
-            hiveAbstract.roamRadius = Consts.DEFAULT_SPAWN_RADIUS;
-            hiveAbstract.behaviour = HiveUnit.HiveBehaviour.ROAMING_TERRITORY;
+            hiveUnit.destination = playerBase.transform.position;
+            hiveUnit.roamRadius = Consts.DEFAULT_SPAWN_RADIUS;
+            hiveUnit.behaviour = HiveUnit.HiveBehaviour.ROAMING_TERRITORY;
         }
         else if (chance < percentToSendToMainBase || pointsOfInterest.Count == 0)
         {
-            hiveAbstract.destination = playerBase.transform.position;
-            hiveAbstract.behaviour = HiveUnit.HiveBehaviour.MOVES_TO_PLACE;
+            hiveUnit.destination = playerBase.transform.position;
+            hiveUnit.behaviour = HiveUnit.HiveBehaviour.MOVES_TO_PLACE;
         }
         else
         {
@@ -181,10 +181,10 @@ public class HiveMind : MonoBehaviour
                     maxWeight = weight;
                 }
             }
-            hiveAbstract.behaviour = HiveUnit.HiveBehaviour.MOVES_TO_PLACE;
-            hiveAbstract.destination = chosenPlace.transform.position;
+            hiveUnit.behaviour = HiveUnit.HiveBehaviour.MOVES_TO_PLACE;
+            hiveUnit.destination = chosenPlace.transform.position;
         }
-        hiveAbstract.ContinueDeeds();
+        hiveUnit.ContinueDeeds();
     }
 
     public void reportPointToHive(GameObject reportedGameObject)

@@ -16,9 +16,9 @@ public class LevelInfoListPopulator : MonoBehaviour {
 			instance.transform.parent = grid.transform;
 			instance.transform.position = Vector3.zero;
 			instance.transform.localScale = new Vector3(1f,1f,1f);
-			var ip = instance.GetComponent<LevelInfoPopulator>();
-			ip.levelMeta = x;
-			ip.handler = this.gameObject;
+			var populator = instance.GetComponent<LevelInfoPopulator>();
+			populator.levelMeta = x;
+			populator.handler = this.gameObject;
 		});
 		// Runs once after every item is added so the grid lays them out together.
 		grid.GetComponent<UIGrid>().Reposition();

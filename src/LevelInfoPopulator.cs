@@ -20,8 +20,8 @@ public class LevelInfoPopulator : MonoBehaviour {
 		hideBaseElements();
 		var points = AppState.Instance.settings.GetBioPoints();
 		// True once points reach the unlock threshold: such levels show stars and accept clicks.
-		var blocked = levelMeta.bioPointsToUnlock <= points;
-		if(blocked){
+		var unlocked = levelMeta.bioPointsToUnlock <= points;
+		if(unlocked){
 			var value = AppState.Instance.settings.GetMaxBioPointsForLevel(levelMeta.sceneName);
 			// Values other than 1, 2 or 3 leave all stars hidden.
 			if(value == 1){
@@ -58,8 +58,8 @@ public class LevelInfoPopulator : MonoBehaviour {
 	void OnClick () {
 		var points = AppState.Instance.settings.GetBioPoints();
 		// Rechecked on click so points earned after Start count.
-		var blocked = levelMeta.bioPointsToUnlock <= points;
-		if(blocked){
+		var unlocked = levelMeta.bioPointsToUnlock <= points;
+		if(unlocked){
 			AppState.Instance.currentLevel = levelMeta;
 			// The string must match the handler's method name.
 			handler.SendMessage("OnLevelSelected");

@@ -25,20 +25,20 @@ public class SlotsPopulator : MonoBehaviour
             {
                 slots[i].gameObject.SetActive(true);
 
-                UnitStats us;
+                UnitStats stats;
 
                 if (!vehicles)
                 {
                     // First throws when no prefab has the saved name, so every selected name must
                     // match a holder entry.
-                    us = allUnitsHolder.infantry.Where(x => x.name == selectedItems[i]).First().GetComponent<UnitStats>();
+                    stats = allUnitsHolder.infantry.Where(x => x.name == selectedItems[i]).First().GetComponent<UnitStats>();
                 }
                 else
                 {
-                    us = allUnitsHolder.vehicle.Where(x => x.name == selectedItems[i]).First().GetComponent<UnitStats>();
+                    stats = allUnitsHolder.vehicle.Where(x => x.name == selectedItems[i]).First().GetComponent<UnitStats>();
                 }
 
-                slots[i].sprite2D = us.bigMainIcon;
+                slots[i].sprite2D = stats.bigMainIcon;
             }
         }
     }

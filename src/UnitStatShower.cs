@@ -64,10 +64,10 @@ public class UnitStatShower : MonoBehaviour {
 		distance.text = "" + Mathf.FloorToInt(stats.getDistance());
 		
 		// Each armour-class figure includes the unit's current damage boost.
-		var dh = stats.generateDamageHolder();
-		powerArmorNone.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.NONE, 0f, dh.damageBoost));
-		powerArmorMedium.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.MEDIUM, 0f, dh.damageBoost));
-		powerArmorHeavy.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.HEAVY, 0f, dh.damageBoost));
+		var damageHolder = stats.generateDamageHolder();
+		powerArmorNone.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.NONE, 0f, damageHolder.damageBoost));
+		powerArmorMedium.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.MEDIUM, 0f, damageHolder.damageBoost));
+		powerArmorHeavy.text = "" + Mathf.FloorToInt(stats.weapon.GetDamage(UnitStats.ArmorType.HEAVY, 0f, damageHolder.damageBoost));
 		// Both branches set visibility, so reusing this shower for another unit hides leftovers.
 		if(stats.weapon.splash){
 			splash.SetActive(true);

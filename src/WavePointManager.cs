@@ -94,7 +94,7 @@ public class WavePointManager : MonoBehaviour {
         // Small speed and avoidance variance stop spawned units from moving in lockstep.
         stats.speed *= UnityEngine.Random.Range(0.9f, 1.1f);
         hiveUnit.RegisterInWaveTargets();
-        var nav = unit.GetComponent<NavMeshAgent>();
-        nav.avoidancePriority = UnityEngine.Random.Range(51, 100);
+        var agent = unit.GetComponent<NavMeshAgent>();
+        agent.avoidancePriority = UnityEngine.Random.Range(51, 100);
     }
 }
