@@ -387,12 +387,12 @@ public class BuildingSpecialType : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by name through the list action; spawns within 20 units and charges its material cost
+	/// Called by name through the list action; spawns within the spawn radius and charges its material cost
 	/// even if that goes below zero.
 	/// </summary>
 	private void CreateUnit(string id)
 	{
-		var unit = PoolManager.Pools[Consts.POOL_UNITS].Spawn(id, FindPositionAround(20) + Vector3.up * 2, Quaternion.identity);
+		var unit = PoolManager.Pools[Consts.POOL_UNITS].Spawn(id, FindPositionAround(Consts.DEFAULT_SPAWN_RADIUS) + Vector3.up * 2, Quaternion.identity);
 		if (AppState.Instance.appliedBoosters.Contains(Consts.POWER_UP_RANK))
 		{
 			var stats = unit.GetComponent<UnitStats>();
@@ -408,7 +408,7 @@ public class BuildingSpecialType : MonoBehaviour
 	private void CreateVehicle(string id)
 	{
 		// Vehicles spawn higher than infantry, 5 units up instead of 2.
-		var unit = PoolManager.Pools[Consts.POOL_UNITS].Spawn(id, FindPositionAround(20) + Vector3.up * 5, Quaternion.identity);
+		var unit = PoolManager.Pools[Consts.POOL_UNITS].Spawn(id, FindPositionAround(Consts.DEFAULT_SPAWN_RADIUS) + Vector3.up * 5, Quaternion.identity);
 		if (AppState.Instance.appliedBoosters.Contains(Consts.POWER_UP_RANK))
 		{
 			var stats = unit.GetComponent<UnitStats>();
