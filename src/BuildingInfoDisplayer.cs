@@ -234,7 +234,6 @@ public class BuildingInfoDisplayer : MonoBehaviour
 		{
 			exploredObjectIncomeMaterialIcon.gameObject.SetActive(false);
 			exploredObjectIncomePeopleIcon.gameObject.SetActive(true);
-			exploredObjectIncomePeopleIcon.gameObject.SetActive(generatesPeople);
 			exploredObjectIncome.text = "+" + buildingSpecialType.peopleGainPm;
 			exploredObjectTotal.text = "" + Mathf.CeilToInt(buildingSpecialType.resourceLimit - buildingSpecialType.resourcesGained);
 			if (buildingSpecialType.resourceLimit < 0)
